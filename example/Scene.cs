@@ -29,6 +29,7 @@ public partial class Scene
     public Boss boss;
     public Boss2 boss2;
     public SkillGuide guide;
+    public GameObject bolt;
     public List<GameObject> tips = new List<GameObject>();
 
     /// <summary>A fresh play session of the scene: built, then Awake on all; Start comes with the first frame.</summary>
@@ -224,7 +225,7 @@ public partial class Scene
         waves.FirstWaveTip = Tip("FirstWaveTip", null, true);
         waves.NextWaveTip = Tip("NextWaveTip");
         waves.FinalTip = Tip("FinalTip");
-        var bolt = Obj("Bolt");
+        bolt = Obj("Bolt");
         var projectile = bolt.AddComponent<Projectile>();
         projectile.speed = 8;
         projectile.damage = 8;
@@ -238,8 +239,8 @@ public partial class Scene
         Host.Prefab(bolt);
         waves.enemyContainers = new[]
         {
-            Foe("Chaser", 2, Enemy.MoveType.ToPlayer, 20, 5, e => e.gameObject.AddComponent<NavMeshAgent>()),
-            Foe("Bomber", 2, Enemy.MoveType.ToPlayer, 10, 15, e =>
+            Foe("Chaser", 2, Enemy.MoveType.ToPlayer, 20, 0, e => e.gameObject.AddComponent<NavMeshAgent>()),
+            Foe("Bomber", 2, Enemy.MoveType.ToPlayer, 10, 5, e =>
             {
                 e.destroyOnCollision = true;
                 e.gameObject.AddComponent<NavMeshAgent>();
@@ -252,7 +253,7 @@ public partial class Scene
                 e.gameObject.AddComponent<Animator>();
                 Host.Set(e, "projectile", bolt);
             }),
-            Foe("Circler", 4, Enemy.MoveType.Around, 30, 6, e =>
+            Foe("Circler", 4, Enemy.MoveType.Around, 30, 0, e =>
             {
                 e.radius = 3;
                 e.attackMelee = true;
@@ -322,7 +323,7 @@ public partial class Scene
         var go = Obj(name);
         var enemy = go.AddComponent<Enemy>();
         enemy.moveType = moveType;
-        enemy.speed = 3;
+        enemy.speed = 1;
         enemy.damage = damage;
         enemy.attackSpeed = 1;
         enemy.dropChance = 30;
