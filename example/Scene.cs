@@ -128,7 +128,7 @@ public partial class Scene
         var playerObject = Obj("Player");
         player = playerObject.AddComponent<PlayerController>();
         player.playField = new Vector2(30, 20);
-        player.slash = Attack("Slash", 0.2f, 1f);
+        player.slash = Attack("Slash", 0.2f, 1.5f);
         player.limitTip = Tip("LimitTip");
         Health(playerObject, HealthController.DamagerType.Player, 100, 0.5f, false)
             .onDead.AddListener(() => canvases.SetActiveCanvas("Dead"));
@@ -239,13 +239,13 @@ public partial class Scene
         Host.Prefab(bolt);
         waves.enemyContainers = new[]
         {
-            Foe("Chaser", 2, Enemy.MoveType.ToPlayer, 20, 0, e => e.gameObject.AddComponent<NavMeshAgent>()),
-            Foe("Bomber", 2, Enemy.MoveType.ToPlayer, 10, 5, e =>
+            Foe("Chaser", 4, Enemy.MoveType.ToPlayer, 0, 0, e => e.gameObject.AddComponent<NavMeshAgent>()),
+            Foe("Bomber", 4, Enemy.MoveType.ToPlayer, 0, 0, e =>
             {
                 e.destroyOnCollision = true;
                 e.gameObject.AddComponent<NavMeshAgent>();
             }),
-            Foe("Shooter", 3, Enemy.MoveType.AtDistance, 20, 0, e =>
+            Foe("Shooter", 5, Enemy.MoveType.AtDistance, 0, 0, e =>
             {
                 e.radius = 6;
                 e.attackSpeed = 0.5f;
@@ -253,7 +253,7 @@ public partial class Scene
                 e.gameObject.AddComponent<Animator>();
                 Host.Set(e, "projectile", bolt);
             }),
-            Foe("Circler", 4, Enemy.MoveType.Around, 30, 0, e =>
+            Foe("Circler", 6, Enemy.MoveType.Around, 0, 0, e =>
             {
                 e.radius = 3;
                 e.attackMelee = true;
@@ -327,6 +327,7 @@ public partial class Scene
         enemy.damage = damage;
         enemy.attackSpeed = 1;
         enemy.dropChance = 30;
+        enemy.healthPerWave = 0.5f;
         Health(go, HealthController.DamagerType.Enemy, maxHealth, 0.5f, true);
         Host.Set(enemy, "onDeadEffect", Effect(name + " remains", 0.5f));
         setUp(enemy);

@@ -212,11 +212,11 @@ namespace UnityEngine
         public abstract bool keepWaiting { get; }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    /// <summary>Counted in real time by the host.</summary>
+    public sealed class WaitForSecondsRealtime : YieldInstruction
     {
         internal readonly float seconds;
         public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-        public override bool keepWaiting => throw new NotSupportedException("counted by the host");
     }
 
     public sealed class WaitUntil : CustomYieldInstruction

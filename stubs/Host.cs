@@ -404,7 +404,7 @@ namespace StandIn
         static void Pointer()
         {
             Vector2 mouse = Input.mousePosition;
-            var data = new PointerEventData { position = mouse };
+            var data = new PointerEventData();
             var hit = objects.LastOrDefault(o => o.activeInHierarchy && o.transform is RectTransform r
                 && o.components.OfType<IEventSystemHandler>().Any()
                 && Math.Abs(mouse.x - r.anchoredPosition.x) <= r.sizeDelta.x / 2

@@ -52,6 +52,7 @@ public class JobTests : Play
         Steps("move 1 0 1");
         Assert.Equal(5, scene.player.transform.position.x, 1);
         var enemy = Spawn(scene.waves.enemyContainers[0].enemyPrefab, 6.5f, 0).GetComponent<HealthController>();
+        enemy.maxHealth = 25;
         enemy.armour = 4;
         Steps("press Fire1");
         Assert.Equal(24, enemy.Health);
@@ -180,7 +181,7 @@ public class JobTests : Play
         Assert.Empty(Enemy.activeEnemys);
         Steps("wait 0.75");
         Assert.Equal(effects.Length, Enemy.activeEnemys.Count);
-        Assert.InRange(Enemy.activeEnemys.Sum(e => waves.enemyContainers.First(c => e.name == c.enemyPrefab.name + "(Clone)").danger), 9, 10);
+        Assert.Equal(8, Enemy.activeEnemys.Sum(e => waves.enemyContainers.First(c => e.name == c.enemyPrefab.name + "(Clone)").danger));
 
         Enemy.activeEnemys.ToList().ForEach(e => Kill(e.healthController));
         Steps("wait 0.1");
@@ -215,7 +216,7 @@ public class JobTests : Play
         var bomber = Spawn(kinds[1].enemyPrefab, 0, 2);
         Steps("wait 0.4");
         Assert.True(bomber == null);
-        Assert.Equal(65, health.Health);
+        Assert.Equal(70, health.Health);
 
         health.maxHealth = health.Health = 1000;
         var shooter = Spawn(kinds[2].enemyPrefab, 8, 0);

@@ -79,11 +79,12 @@ public class RuleTests : Play
     {
         Load();
         var waves = scene.waves;
+        waves.currentDanger = 20;
         var wave = waves.CreateWave();
-        Assert.InRange(wave.Sum(c => c.danger), 9, 10);
-        Assert.All(wave, c => Assert.True(c.danger < 5));
-        Assert.Equal(15, waves.currentDanger);
-        waves.currentDanger = 4;
+        Assert.InRange(wave.Sum(c => c.danger), 17, 20);
+        Assert.All(wave, c => Assert.True(c.danger < 10));
+        Assert.Equal(25, waves.currentDanger);
+        waves.currentDanger = 8;
         Assert.Empty(waves.CreateWave());
     }
 
