@@ -26,7 +26,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override string ToString() => name;
 
-        public static void Destroy(Object obj, float t = 0) => Host.Destroy((obj as Component)?.gameObject ?? (GameObject)obj, t);
+        public static void Destroy(Object obj, float t = 0) => Host.Destroy((GameObject)obj, t);
         public static GameObject Instantiate(GameObject original) => Host.Clone(original, null, null);
         public static GameObject Instantiate(GameObject original, Transform parent) => Host.Clone(original, parent, null);
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) =>
