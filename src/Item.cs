@@ -87,6 +87,9 @@ public class Item : MonoBehaviour
 
 		foreach (var item in availableItems)
 		{
+			if (item == null)
+				continue;
+
 			float dist = Vector3.Distance(posPlayer, item.transform.position);
 
 			if (dist < minDist && dist <= 2)

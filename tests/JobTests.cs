@@ -72,7 +72,7 @@ public class JobTests : Play
         Steps("move 1 0 0.5");
         Assert.True(items[0].mainTip.activeSelf);
         Assert.False(items[1].mainTip.activeSelf);
-        Steps("press PickUp");
+        Steps("press PickUp", "press PickUp");
         Assert.Equal("speed", AbilityContainer.abilityContainers.Single().abilityName);
         Assert.True(items[0] == null);
 
