@@ -343,6 +343,8 @@ namespace StandIn
                 WaitForSecondsRealtime w => w.seconds,
                 _ => 0
             };
+            if (co.routine.Current is CustomYieldInstruction c && !c.keepWaiting)
+                Resume(co);
         }
 
         static void StepCoroutines()

@@ -221,10 +221,16 @@ public class JobTests : Play
         health.maxHealth = health.Health = 1000;
         var shooter = Spawn(kinds[2].enemyPrefab, 8, 0);
         Spawn(kinds[3].enemyPrefab, -5, 0);
-        Steps("wait 5");
-        var played = scene.sounds.audioSource.oneShots.Select(c => c.name).ToList();
-        Assert.Contains("Fire!", played);
-        Assert.Contains("Melee", played);
+        var strikes = new List<float>();
+        for (int frame = 0; frame < 600; frame++)
+        {
+            int melee = scene.sounds.audioSource.oneShots.Count(c => c.name == "Melee");
+            Steps("wait 0.0167");
+            if (scene.sounds.audioSource.oneShots.Count(c => c.name == "Melee") > melee)
+                strikes.Add(Time.time);
+        }
+        Assert.Contains("Fire!", scene.sounds.audioSource.oneShots.Select(c => c.name));
+        Assert.InRange(strikes[2] - strikes[1], 1.15f, 1.25f);
         Assert.InRange(Vector3.Distance(shooter.transform.position, scene.player.transform.position), 4, 8);
     }
 
