@@ -70,6 +70,7 @@ public partial class Scene
         s.AppendLine($"attacks {BossAttack.bossAttacks.Count} projectiles {UnityEngine.Object.FindObjectsOfType<Projectile>().Length}"
             + (boss != null && boss.gameObject.activeSelf ? $" | boss {boss.hpView.fillAmount:P0}" : "")
             + (boss2.gameObject.activeSelf ? $" | boss2 {boss2.hpView.fillAmount:P0}" : ""));
+        s.AppendLine("effects: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<DestroyTimer>().Select(d => d.name)));
         var f = board;
         s.AppendLine($"board: {f.abilitesCount.text} speed {f.speedField.text} attackPower {f.attackPowerField.text} armor {f.armorField.text} maxHealth {f.maxHealthField.text} range {f.rangeField.text} healPower {f.healPowerField.text} attackSpeed {f.attackSpeedField.text} | marks: "
             + string.Join(" ", new[] { f.dashField, f.damageBackField, f.rangedSlashField }.Where(m => m.activeSelf).Select(m => m.name)));
@@ -84,9 +85,10 @@ public partial class Scene
             heard[source] = source.oneShots.Count;
         }
         s.AppendLine("sounds: " + string.Join(", ", played));
-        s.Append($"music: calm {music.audioSource1.volume:F2} combat {music.audioSource2.volume:F2}{(music.audioSource2.isPlaying ? $" ({music.audioSource2.time:F1}s)" : "")} drag {f.dragEffect.volume:F2}"
+        string Playing(AudioSource source) => source.isPlaying ? $" ({source.time:F1}s)" : "";
+        s.Append($"music: calm {music.audioSource1.volume:F2}{Playing(music.audioSource1)} combat {music.audioSource2.volume:F2}{Playing(music.audioSource2)} drag {f.dragEffect.volume:F2}"
             + (boss != null && boss.gameObject.activeSelf ? $" boss {boss.music.volume:F2}" : "") + (boss2.gameObject.activeSelf ? $" boss2 {boss2.music.volume:F2}" : "")
-            + " | volumes: " + string.Join(", ", volumes.Select(v => $"{v.soundGroupName} {v.scrollbar.value:F2} ({(mixer.GetFloat(v.soundGroupName, out var db) ? db : 0):0.#} dB)")));
+            + " | volumes: " + string.Join(", ", volumes.Select(v => $"{v.soundGroupName} {v.scrollbar.value:F2} fill {v.fillable.fillAmount:F2} ({(mixer.GetFloat(v.soundGroupName, out var db) ? db : 0):0.#} dB)")));
         return s.ToString();
     }
 }
