@@ -74,7 +74,7 @@ public class HealthController : MonoBehaviour
 		Health -= damage;
 	}
 
-	[Tooltip("Return true when damagerType of damager is not equals damagerType of damage target")]
+	// Return true when damagerType of damager is not equals damagerType of damage target
 	public bool CanDamage(DamagerType damager)
 	{
 		return !Equals(damager, damagerType);
