@@ -270,14 +270,14 @@ public class AbilityController : MonoBehaviour
     /// <summary>
     /// Rebuilds the edge list from both ends of every link. The ID-based uniqueID keeps the
     /// mirrored copy of a link out while still keeping parallel links between same-named tokens.
-    /// With no tokens it returns early and leaves the previous graph in place.
+    /// With no tokens it returns early with an empty graph.
     /// </summary>
     public void GetCurrentGraph()
     {
+        currentGraph = new List<StringPair>();
+
         if (AbilityContainer.abilityContainers.Count == 0)
             return;
-
-        currentGraph = new List<StringPair>();
 
         foreach (var container in AbilityContainer.abilityContainers)
         {
