@@ -349,9 +349,9 @@ public class Enemy : MonoBehaviour
 
     public void DropLoot()
     {
-        // Random.Range with ints excludes 101, giving 0 to 100, so a total chance of 100 or more
-        // always drops.
-        if (Random.Range(0, 101) <= dropChance + dopChance)
+        // Random.Range with ints excludes 101, giving 1 to 100, so a total chance of 0 never drops
+        // and 100 or more always drops.
+        if (Random.Range(1, 101) <= dropChance + dopChance)
         {
             dopChance = 0;
             int index = Random.Range(0, dropOnDead.Count);
