@@ -317,7 +317,7 @@ public class AbilityContainer : MonoBehaviour, IPointerDownHandler, IBeginDragHa
     /// Returns the closest other live token to the given point, or null if even the closest is
     /// farther than maxDistance or there are no others.
     /// </summary>
-    public AbilityContainer GetNearest(Vector2 positon, float maxDistance)
+    public AbilityContainer GetNearest(Vector2 position, float maxDistance)
     {
         var minDist = 1e10f;
         AbilityContainer returner = null;
@@ -335,7 +335,7 @@ public class AbilityContainer : MonoBehaviour, IPointerDownHandler, IBeginDragHa
                 continue;
             }
 
-            var d = Vector2.Distance(abilityContainers[i].rectTransform.anchoredPosition, positon);
+            var d = Vector2.Distance(abilityContainers[i].rectTransform.anchoredPosition, position);
             if (d < minDist)
             {
                 minDist = d;

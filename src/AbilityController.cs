@@ -240,16 +240,16 @@ public class AbilityController : MonoBehaviour
             return;
 
         // If no prefab carries the name, index 0 is spawned instead.
-        int tID = 0;
+        int prefabIndex = 0;
         for (int i = 0; i < abilitesPrefabs.Length; i++)
         {
             if (abilitesPrefabs[i].GetComponent<AbilityContainer>().abilityName == abilityName)
             {
-                tID = i;
+                prefabIndex = i;
                 break;
             }
         }
-        var a = Instantiate(abilitesPrefabs[tID], abilitesParent);
+        var a = Instantiate(abilitesPrefabs[prefabIndex], abilitesParent);
         a.GetComponent<RectTransform>().anchoredPosition = GetRandomPoint();
         a.GetComponent<AbilityContainer>().Initialize();
     }

@@ -184,9 +184,9 @@ public class Boss : MonoBehaviour
     public void FireAttack()
     {
         // Gives 2 to 4 extra zones.
-        var rrr = UnityEngine.Random.Range(2, 5);
+        var zoneCount = UnityEngine.Random.Range(2, 5);
 
-        foreach (Vector3 point in GetRandomPointsOnField(rrr))
+        foreach (Vector3 point in GetRandomPointsOnField(zoneCount))
         {
             Instantiate(fireZone, point, Quaternion.identity).GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 0);
         }
@@ -282,13 +282,13 @@ public class Boss : MonoBehaviour
                 Mathf.Sin(angle) * radius
             );
 
-            GameObject gg = Instantiate(fireball, position, Quaternion.identity);
+            GameObject fireballObject = Instantiate(fireball, position, Quaternion.identity);
             // A speed of 2 with the outward rotation below sends each fireball flying away from
             // the centre.
-            gg.GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 2);
+            fireballObject.GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 2);
 
             Vector3 direction = (position - transform.position).normalized;
-            gg.transform.rotation = Quaternion.LookRotation(direction);
+            fireballObject.transform.rotation = Quaternion.LookRotation(direction);
         }
 
 

@@ -150,8 +150,8 @@ public class Boss2 : MonoBehaviour
         Vector3 euler = Quaternion.LookRotation(direction).eulerAngles; euler.x = 90;
         transform.rotation = Quaternion.Euler(euler);
 
-        GameObject gg = Instantiate(slash, PlayerController.Instance.transform.position, Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0));
-        gg.GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 0f);
+        GameObject slashObject = Instantiate(slash, PlayerController.Instance.transform.position, Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0));
+        slashObject.GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 0f);
     }
 
     public IEnumerator DashAttack_C()
@@ -252,9 +252,9 @@ public class Boss2 : MonoBehaviour
     public void FireAttack()
     {
         // Gives 4 to 9 extra zones.
-        var rrr = UnityEngine.Random.Range(4, 10);
+        var zoneCount = UnityEngine.Random.Range(4, 10);
 
-        foreach (Vector3 point in GetRandomPointsOnField(rrr))
+        foreach (Vector3 point in GetRandomPointsOnField(zoneCount))
         {
             Instantiate(fireZone, point, Quaternion.identity).GetComponent<BossAttack>().SetStats(HealthController.DamagerType.Enemy, damage, range, 0);
         }

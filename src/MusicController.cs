@@ -12,7 +12,7 @@ public class MusicController : MonoBehaviour
     /// Set while no enemies are active, so combat music restarts from the beginning once each time
     /// combat begins.
     /// </summary>
-    bool sos;
+    bool restartCombatMusic;
 
     public bool stop;
 
@@ -33,10 +33,10 @@ public class MusicController : MonoBehaviour
 
         if (Enemy.activeEnemys.Count > 0)
         {
-            if (sos)
+            if (restartCombatMusic)
             {
                 audioSource2.Play();
-                sos = false;
+                restartCombatMusic = false;
             }
             if (UICanvasController.Instance.curActiveCanvas != -1)
             {
@@ -49,7 +49,7 @@ public class MusicController : MonoBehaviour
             audioSource1.volume = audioSource1.volume < 0.1f ? 0 : audioSource1.volume;
         }else
         {
-            sos = true;
+            restartCombatMusic = true;
             if (UICanvasController.Instance.curActiveCanvas != -1)
             {
                 audioSource1.volume = Mathf.Lerp(audioSource1.volume, 0.25f, Time.unscaledDeltaTime);

@@ -80,8 +80,8 @@ public class WaveController : MonoBehaviour
 
 		// After 25 tries that land inside the safe radius, the point is put on that radius
 		// instead; clamping to the field may still pull it closer.
-		int alwaysCondition = 0;
-		int maxAlways = 25;
+		int tries = 0;
+		int maxTries = 25;
 
 		do
 		{
@@ -89,10 +89,10 @@ public class WaveController : MonoBehaviour
 			float z = Random.Range(-zScale, zScale);
 			pos = new(x, 0, z);
 
-			alwaysCondition++;
-		} while (Vector3.Distance(pos, posPlayer) < saveRadius && alwaysCondition < maxAlways);
+			tries++;
+		} while (Vector3.Distance(pos, posPlayer) < saveRadius && tries < maxTries);
 
-		if (alwaysCondition >= maxAlways)
+		if (tries >= maxTries)
 		{
 			float angle = Random.Range(0f, 360f);
 
