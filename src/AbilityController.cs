@@ -258,7 +258,7 @@ public class AbilityController : MonoBehaviour
     {
         // Picks a uniform angle in [0, 2π) but a uniform radius, so spawn points cluster toward
         // the centre of the 250-unit disc.
-        float angle = UnityEngine.Random.Range(0, Mathf.PI*360/180);
+        float angle = UnityEngine.Random.Range(0, 360 * Mathf.Deg2Rad);
         float distance = UnityEngine.Random.Range(0f, 250f);
 
         float x = abilitesParent.GetComponent<RectTransform>().anchoredPosition.x + Mathf.Cos(angle) * distance;
@@ -496,15 +496,15 @@ public class AbilityController : MonoBehaviour
                 break;
 
             case "dash":
-                stats.dash = value == "1"? true : false;
+                stats.dash = value == "1";
                 break;
 
             case "damageBack":
-                stats.damageBack = value == "1" ? true : false;
+                stats.damageBack = value == "1";
                 break;
 
             case "rangedSlash":
-                stats.rangedSlash = value == "1" ? true : false;
+                stats.rangedSlash = value == "1";
 
                 break;
 

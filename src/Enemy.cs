@@ -74,8 +74,6 @@ public class Enemy : MonoBehaviour
         // The item list is loaded once from Resources/Items and reused by every later enemy.
         if (dropOnDead == null)
         {
-            dropOnDead = new List<GameObject>();
-
             dropOnDead = Resources.LoadAll<GameObject>("Items").ToList();
         }
 
@@ -277,7 +275,7 @@ public class Enemy : MonoBehaviour
 
         if (attackMelee)
         {
-            AttackMelee(); ;
+            AttackMelee();
         }
 
         // maxAbilityCount/20 is integer division, so the bonus stays 0 until 20 abilities.
@@ -335,7 +333,7 @@ public class Enemy : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         // Distance is checked again after the wind-up, so a player who steps away in that 0.2 s
         // takes no damage.
-        if (Vector3.Distance(PlayerController.Instance.transform.position, transform.position) <= radius*1)
+        if (Vector3.Distance(PlayerController.Instance.transform.position, transform.position) <= radius)
         {
             PlayerController.Instance.healthController.TakeDamage(_damage, healthController.damagerType);
         }

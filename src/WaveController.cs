@@ -114,8 +114,8 @@ public class WaveController : MonoBehaviour
 		{
 			Vector3 spawnPos = GetRandomPoint();
 
-			Instantiate(container.spawnEffect, spawnPos, Quaternion.Euler(0, 0, 0));
-			StartCoroutine(SpawnAfterTime(container.enemyPrefab, spawnPos, Quaternion.Euler(0, 0, 0)));
+			Instantiate(container.spawnEffect, spawnPos, Quaternion.identity);
+			StartCoroutine(SpawnAfterTime(container.enemyPrefab, spawnPos, Quaternion.identity));
 		}
 
 		StartCoroutine(WaitForKillEveryOne());
