@@ -1,4 +1,4 @@
-// One short test for each job of shared/jobs.md, through the example's scene and typed steps.
+// One short test for each job the game offers, through the example's scene and typed steps.
 using System.Collections.Generic;
 using System.Linq;
 using StandIn;
@@ -9,7 +9,7 @@ using Team = HealthController.DamagerType;
 public class JobTests : Play
 {
     [Fact]
-    public void Job01_FirstStartRunsTheSkillGuideOnce()
+    public void FirstStartRunsTheSkillGuideOnce()
     {
         Load(guide: true);
         var tips = scene.guide.tips;
@@ -31,7 +31,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job02_SkillsButtonOpensAndClosesTheSkillScreen()
+    public void SkillsButtonOpensAndClosesTheSkillScreen()
     {
         Load();
         Steps("press Skills");
@@ -46,7 +46,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job03_PlayerMovesInTheFieldAndSlashes()
+    public void PlayerMovesInTheFieldAndSlashes()
     {
         Load();
         Steps("move 1 0 1");
@@ -65,7 +65,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job04_PickingUpAnItemMakesAToken()
+    public void PickingUpAnItemMakesAToken()
     {
         Load();
         var items = Item.Items.ToArray();
@@ -85,7 +85,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job05_DraggedTokenAndItsLineFollowThePointer()
+    public void DraggedTokenAndItsLineFollowThePointer()
     {
         Load();
         var t = Tokens("speed", "armor");
@@ -97,7 +97,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job06_RightDragLinksAndUnlinks()
+    public void RightDragLinksAndUnlinks()
     {
         Load();
         var t = Tokens("speed", "armor");
@@ -116,7 +116,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job07_TokenThrownIntoThePitIsGone()
+    public void TokenThrownIntoThePitIsGone()
     {
         Load();
         var t = Tokens("speed", "armor");
@@ -136,7 +136,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job08_CraftsAndTokensSetThePlayersStats()
+    public void CraftsAndTokensSetThePlayersStats()
     {
         Load();
         var t = Tokens("armor", "maxHealth");
@@ -155,7 +155,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job09_CounterAndDragSound()
+    public void CounterAndDragSound()
     {
         Load();
         Tokens("speed");
@@ -170,7 +170,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job10_WavesSpawnWithinTheBudgetAndGrowTheBoard()
+    public void WavesSpawnWithinTheBudgetAndGrowTheBoard()
     {
         Load();
         var waves = scene.waves;
@@ -196,7 +196,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job11_EnemiesChaseShootCircleAndDie()
+    public void EnemiesChaseShootCircleAndDie()
     {
         Load();
         var kinds = scene.waves.enemyContainers;
@@ -235,7 +235,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job12_HealthRules()
+    public void HealthRules()
     {
         Load();
         var health = scene.player.healthController;
@@ -255,7 +255,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job13_ProjectileHitsOnceAndExpires()
+    public void ProjectileHitsOnceAndExpires()
     {
         Load();
         var bolt = Spawn(scene.bolt, 0, -3);
@@ -272,7 +272,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job14_BossAttacksHitOnceMoveAndEnd()
+    public void BossAttacksHitOnceMoveAndEnd()
     {
         Load();
         var zone = Spawn(scene.boss.fireZone, 0, 0).GetComponent<BossAttack>();
@@ -293,7 +293,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job15_TheTwentiethSlotStartsTheFinale()
+    public void TheTwentiethSlotStartsTheFinale()
     {
         Load();
         var final = scene.final;
@@ -322,7 +322,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job16_FirstBossGrowsWithThePitAndAttacks()
+    public void FirstBossGrowsWithThePitAndAttacks()
     {
         Load();
         Finale("maxHealth", "speed");
@@ -345,7 +345,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job17_SecondPhaseRebuildsTheBoardFromThePit()
+    public void SecondPhaseRebuildsTheBoardFromThePit()
     {
         Load();
         Finale("speed", "armor", "range", "armor", "maxHealth", "speed");
@@ -373,7 +373,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job18_SecondBossAttacksAndShowsItsBar()
+    public void SecondBossAttacksAndShowsItsBar()
     {
         Load();
         SecondPhase();
@@ -386,7 +386,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job19_WinStaysAndStoresCanInf()
+    public void WinStaysAndStoresCanInf()
     {
         Load();
         SecondPhase();
@@ -400,7 +400,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job20_MusicFollowsCombatAndScreens()
+    public void MusicFollowsCombatAndScreens()
     {
         Load();
         var music = scene.music;
@@ -418,7 +418,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job21_VolumeSlidersAreStored()
+    public void VolumeSlidersAreStored()
     {
         Load();
         Assert.Equal(0.8f, PlayerPrefs.GetFloat("Music"), 3);
@@ -432,7 +432,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job22_HitPlaysItsNamedClip()
+    public void HitPlaysItsNamedClip()
     {
         Load();
         Spawn(scene.waves.enemyContainers[0].enemyPrefab, 0, 1.5f);
@@ -441,7 +441,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job23_PauserFollowsTime()
+    public void PauserFollowsTime()
     {
         Load();
         var calm = scene.music.audioSource1;
@@ -452,7 +452,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job24_TimedEffectsGo()
+    public void TimedEffectsGo()
     {
         Load();
         var effect = Object.Instantiate(scene.waves.enemyContainers[0].spawnEffect);
@@ -463,7 +463,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void Job25_FloatMapFindsAndSets()
+    public void FloatMapFindsAndSets()
     {
         var map = new SerializableDicitionary();
         Host.Set(map, "pairs", new List<SerializableDicitionary.Pair>());
